@@ -19,7 +19,7 @@ namespace DalbeVik.Services
         /// </summary>
         public Dictionary<string, bool> Flags { get; set; }
 
-        public static string Good(object payload)
+        public static string Good(object payload = null)
         {
             return JsonConvert.SerializeObject(new WebGuiResponse { Payload = payload ?? EmptyObject, Success = true });
         }

@@ -1272,10 +1272,10 @@ namespace DalbeVik.Services {
                             suggestRevalidate = customerIssueOrder != null;
                         }
 
-                        string response =
+                        string responseMapping =
                             WebGuiResponse.Good(new CustomerMappingResponse
                                 {RefreshOrders = refreshOrders, SuggestRevalidate = suggestRevalidate});
-                        await callback.ExecuteAsync(response);
+                        await callback.ExecuteAsync(responseMapping);
                     } catch (Exception e) {
                         Log.Error("[UI] CreateNewCustomer: Error in UI Layer: " + e.Message, e);
                         await callback.ExecuteAsync(WebGuiResponse.Err("Create New Customer", e));
@@ -1318,9 +1318,9 @@ namespace DalbeVik.Services {
                             }
                         }
 
-                        string response =
+                        string responseMapping =
                             WebGuiResponse.Good(new CustomerMappingResponse {RefreshOrders = true, SuggestRevalidate = false});
-                        await callback.ExecuteAsync(response);
+                        await callback.ExecuteAsync(responseMapping);
                     } catch (Exception e) {
                         Log.Error("[UI] MapToExistingCustomer: Error in UI Layer: " + e.Message, e);
                         await callback.ExecuteAsync(WebGuiResponse.Err("Map to Existing Customer", e));
@@ -1376,9 +1376,9 @@ namespace DalbeVik.Services {
                             }
                         }
 
-                        string response =
+                        string responseMapping =
                             WebGuiResponse.Good(new CustomerMappingResponse { RefreshOrders = true, SuggestRevalidate = false });
-                        await callback.ExecuteAsync(response);
+                        await callback.ExecuteAsync(responseMapping);
                     } catch (Exception e) {
                         Log.Error("[UI] MapToExistingCustomer: Error in UI Layer: " + e.Message, e);
                         await callback.ExecuteAsync(WebGuiResponse.Err("Map to Existing Customer", e));
@@ -1501,11 +1501,11 @@ namespace DalbeVik.Services {
                             }
                         }
 
-                        string response = WebGuiResponse.Good(new AddTaxResponse {
+                        string responseTax = WebGuiResponse.Good(new AddTaxResponse {
                             RefreshOrders = refreshOrders,
                             SuggestRevalidate = suggestRevalidate
                         });
-                        await callback.ExecuteAsync(response);
+                        await callback.ExecuteAsync(responseTax);
                     } catch (Exception e) {
                         Log.Error("[UI] AddSalesTax: Error in UI Layer: " + e.Message, e);
                         await callback.ExecuteAsync(WebGuiResponse.Err("Add Sales Tax", e));
