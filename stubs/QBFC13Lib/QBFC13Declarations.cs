@@ -68,19 +68,21 @@ namespace QBFC13Lib
         rtItemSalesTaxGroupQueryRs,
         rtItemSalesTaxModRs,
         rtItemSalesTaxQueryRs,
-        rtPreferencesQueryRs
+        rtPreferencesQueryRs,
+        rtInvoiceAddRs,
+        rtSalesReceiptAddRs
     }
 
-    public enum ENAVSStreet { }
-    public enum ENAVSZip { }
+    public enum ENAVSStreet { avssPass, avssFail, avssNotAvailable }
+    public enum ENAVSZip { avszPass, avszFail, avszNotAvailable }
     public enum ENAgingReportBasis { }
     public enum ENAssignClassesTo { }
     public enum ENCalculateChargesFrom { }
-    public enum ENCardSecurityCodeMatch { }
+    public enum ENCardSecurityCodeMatch { cscmPass, cscmFail, cscmNotAvailable }
     public enum ENFirstDayOfWeek { }
     public enum ENIsTrackingSerialOrLotNumber { }
     public enum ENPaySalesTax { }
-    public enum ENPaymentStatus { }
+    public enum ENPaymentStatus { psCompleted, psUnknown }
     public enum ENSummaryReportBasis { }
 
     public interface QBSessionManager
@@ -110,6 +112,8 @@ namespace QBFC13Lib
         IItemSalesTaxQuery AppendItemSalesTaxQueryRq();
         IPreferencesQuery AppendPreferencesQueryRq();
         ISalesReceiptQuery AppendSalesReceiptQueryRq();
+        IInvoiceAdd AppendInvoiceAddRq();
+        ISalesReceiptAdd AppendSalesReceiptAddRq();
     }
 
     public interface IMsgSetResponse
@@ -278,6 +282,13 @@ namespace QBFC13Lib
 
     public interface ISalesReceiptLineAdd : IQBBase
     {
+        IQBBaseRef ItemRef { get; }
+        IQBStringType Desc { get; }
+        IQBQuanType Quantity { get; }
+        IQBBaseRef ClassRef { get; }
+        IQBAmountType Amount { get; }
+        IQBBaseRef InventorySiteRef { get; }
+        IQBBaseRef SalesTaxCodeRef { get; }
     }
 
     public interface IStandardTermsRet : IQBBase
