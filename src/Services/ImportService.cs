@@ -189,8 +189,8 @@ namespace DalbeVik.Services
         }
 
         /// <summary>
-        /// Every charge of the order becomes a line: items (a group item as its member items at
-        /// their QuickBooks prices, kit components unless the settings ignore them), coupons,
+        /// Every charge of the order becomes a line: items (a group item as its member items,
+        /// kit components unless the settings ignore them), coupons,
         /// shipping, gift charge, gift wrap, buySAFE, gift certificate and surcharge.
         /// </summary>
         private void AddLines(RestOrder order, QuickbooksInvoice invoice)
@@ -206,11 +206,19 @@ namespace DalbeVik.Services
                 string siteListId = item.InventorySiteCode == null ? null : mapping.InventorySites.Get(item.InventorySiteCode);
                 if (qbItem.IsGroupItem())
                 {
-                    foreach (QuickbooksGroupLineItem member in qbItem.GroupLineItems)
+                    // The order's amount is shared out over the members by their QuickBooks
+                    // prices (by quantity where none is known); the last takes what rounding left.
+                    var members = qbItem.GroupLineItems
+                        .Select(member => (part: mapping.ItemListByListId[member.ListId], quantity: item.Quantity * member.Quantity)).ToList();
+                    decimal priced = members.Sum(member => member.quantity * member.part.SalesPrice);
+                    decimal total = item.Quantity * item.UnitCost, left = total;
+                    for (int i = 0; i < members.Count; i++)
                     {
-                        QuickbooksItem part = mapping.ItemListByListId[member.ListId];
-                        decimal quantity = item.Quantity * member.Quantity;
-                        AddLine(invoice, part, part.SalesDescription, quantity * part.SalesPrice, quantity, classListId, itemTaxCode, siteListId);
+                        var (part, quantity) = members[i];
+                        decimal share = priced > 0m ? quantity * part.SalesPrice / priced : quantity / members.Sum(member => member.quantity);
+                        decimal amount = i == members.Count - 1 ? left : Math.Round(total * share, 2);
+                        left -= amount;
+                        AddLine(invoice, part, part.SalesDescription, amount, quantity, classListId, itemTaxCode, siteListId);
                     }
                 }
                 else
