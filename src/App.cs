@@ -19,7 +19,9 @@ namespace DalbeVik
         [STAThread]
         public static void Main()
         {
-            throw new NotImplementedException("Start the program: the window with the HTML interface (issue 6)");
+            Services.BriroRenService.RefreshAllAccessTokensAsync();
+            MainWindow.InitializeBrowser();
+            new System.Windows.Application().Run(new MainWindow());
         }
     }
 }

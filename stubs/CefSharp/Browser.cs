@@ -1,0 +1,94 @@
+// Stand-in for CefSharp and CefSharp.Wpf (the embedded Chromium browser), which no package registry
+// serves: the members the window calls, under the real names and shapes. They only keep what they
+// are given; no browser runs. On Windows the real CefSharp.Wpf packages replace this folder.
+using System.Collections.Generic;
+using System.Windows.Controls;
+
+namespace CefSharp
+{
+    public static class Cef
+    {
+        public static bool IsInitialized { get; private set; }
+
+        public static CefSettingsBase Settings { get; private set; }
+
+        public static bool Initialize(CefSettingsBase settings)
+        {
+            if (IsInitialized) return false;
+            Settings = settings;
+            IsInitialized = true;
+            return true;
+        }
+    }
+
+    public abstract class CefSettingsBase
+    {
+        public List<CefCustomScheme> CefCustomSchemes { get; } = new List<CefCustomScheme>();
+
+        public void RegisterScheme(CefCustomScheme scheme)
+        {
+            CefCustomSchemes.Add(scheme);
+        }
+    }
+
+    public class CefCustomScheme
+    {
+        public string SchemeName { get; set; }
+        public string DomainName { get; set; }
+        public ISchemeHandlerFactory SchemeHandlerFactory { get; set; }
+    }
+
+    public interface ISchemeHandlerFactory
+    {
+    }
+
+    public interface IJavascriptObjectRepository
+    {
+        void Register(string name, object objectToBind, bool isAsync = true);
+    }
+}
+
+namespace CefSharp.SchemeHandler
+{
+    /// <summary>Serves the files under rootFolder for its scheme and host.</summary>
+    public class FolderSchemeHandlerFactory : ISchemeHandlerFactory
+    {
+        public FolderSchemeHandlerFactory(string rootFolder, string schemeName = null, string hostName = null,
+            string defaultPage = "index.html")
+        {
+            RootFolder = rootFolder;
+            SchemeName = schemeName;
+            HostName = hostName;
+            DefaultPage = defaultPage;
+        }
+
+        public string RootFolder { get; }
+        public string SchemeName { get; }
+        public string HostName { get; }
+        public string DefaultPage { get; }
+    }
+}
+
+namespace CefSharp.Wpf
+{
+    public class CefSettings : CefSettingsBase
+    {
+    }
+
+    public class ChromiumWebBrowser : Control
+    {
+        public string Address { get; set; }
+
+        public IJavascriptObjectRepository JavascriptObjectRepository { get; } = new ObjectRepository();
+
+        private class ObjectRepository : IJavascriptObjectRepository
+        {
+            private readonly Dictionary<string, object> objects = new Dictionary<string, object>();
+
+            public void Register(string name, object objectToBind, bool isAsync = true)
+            {
+                objects.Add(name, objectToBind);
+            }
+        }
+    }
+}
