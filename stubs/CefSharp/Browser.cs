@@ -8,15 +8,12 @@ namespace CefSharp
 {
     public static class Cef
     {
-        public static bool IsInitialized { get; private set; }
-
-        public static CefSettingsBase Settings { get; private set; }
+        private static CefSettingsBase initializedWith;
 
         public static bool Initialize(CefSettingsBase settings)
         {
-            if (IsInitialized) return false;
-            Settings = settings;
-            IsInitialized = true;
+            if (initializedWith != null) return false;
+            initializedWith = settings;
             return true;
         }
     }
@@ -56,16 +53,16 @@ namespace CefSharp.SchemeHandler
         public FolderSchemeHandlerFactory(string rootFolder, string schemeName = null, string hostName = null,
             string defaultPage = "index.html")
         {
-            RootFolder = rootFolder;
-            SchemeName = schemeName;
-            HostName = hostName;
-            DefaultPage = defaultPage;
+            this.rootFolder = rootFolder;
+            this.schemeName = schemeName;
+            this.hostName = hostName;
+            this.defaultPage = defaultPage;
         }
 
-        public string RootFolder { get; }
-        public string SchemeName { get; }
-        public string HostName { get; }
-        public string DefaultPage { get; }
+        private readonly string rootFolder;
+        private readonly string schemeName;
+        private readonly string hostName;
+        private readonly string defaultPage;
     }
 }
 
