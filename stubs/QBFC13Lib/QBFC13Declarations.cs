@@ -43,6 +43,12 @@ namespace QBFC13Lib
         short GetValue();
     }
 
+    public interface IQBQuanType : IBasicPropertyType
+    {
+        void SetValue(double val);
+        double GetValue();
+    }
+
     public interface IBSTRList : IQBBase
     {
         void Add(string val);
@@ -61,14 +67,23 @@ namespace QBFC13Lib
     public enum ENResponseType
     {
         rtAccountQueryRs,
+        rtClassQueryRs,
+        rtCustomerAddRs,
+        rtCustomerModRs,
+        rtCustomerQueryRs,
         rtCustomerTypeQueryRs,
         rtInventorySiteQueryRs,
+        rtItemQueryRs,
         rtItemSalesTaxAddRs,
         rtItemSalesTaxGroupAddRs,
         rtItemSalesTaxGroupQueryRs,
         rtItemSalesTaxModRs,
         rtItemSalesTaxQueryRs,
-        rtPreferencesQueryRs
+        rtPaymentMethodQueryRs,
+        rtPreferencesQueryRs,
+        rtSalesRepQueryRs,
+        rtTermsQueryRs,
+        rtVendorQueryRs
     }
 
     public enum ENAVSStreet { }
@@ -89,6 +104,8 @@ namespace QBFC13Lib
         void BeginSession(string qbFile, ENOpenMode openMode);
         IMsgSetRequest CreateMsgSetRequest(string country, short qbXMLMajorVersion, short qbXMLMinorVersion);
         IMsgSetResponse DoRequests(IMsgSetRequest request);
+        void EndSession();
+        void CloseConnection();
     }
 
     public interface IRqAttributes
@@ -96,7 +113,7 @@ namespace QBFC13Lib
         ENRqOnError OnError { get; set; }
     }
 
-    public interface IMsgSetRequest
+    public partial interface IMsgSetRequest
     {
         IRqAttributes Attributes { get; }
         string ToXMLString();
@@ -110,6 +127,15 @@ namespace QBFC13Lib
         IItemSalesTaxQuery AppendItemSalesTaxQueryRq();
         IPreferencesQuery AppendPreferencesQueryRq();
         ISalesReceiptQuery AppendSalesReceiptQueryRq();
+        IClassQuery AppendClassQueryRq();
+        ITermsQuery AppendTermsQueryRq();
+        ISalesRepQuery AppendSalesRepQueryRq();
+        IPaymentMethodQuery AppendPaymentMethodQueryRq();
+        IVendorQuery AppendVendorQueryRq();
+        IItemQuery AppendItemQueryRq();
+        ICustomerQuery AppendCustomerQueryRq();
+        ICustomerAdd AppendCustomerAddRq();
+        ICustomerMod AppendCustomerModRq();
     }
 
     public interface IMsgSetResponse
@@ -282,14 +308,246 @@ namespace QBFC13Lib
 
     public interface IStandardTermsRet : IQBBase
     {
+        IQBIDType ListID { get; }
+        IQBStringType Name { get; }
     }
 
     public interface IDateDrivenTermsRet : IQBBase
     {
+        IQBIDType ListID { get; }
+        IQBStringType Name { get; }
+    }
+
+    public interface ITermsQuery : IQBBase
+    {
+    }
+
+    public interface IClassQuery : IQBBase
+    {
+    }
+
+    public interface IClassRet : IQBBase
+    {
+        IQBIDType ListID { get; }
+        IQBStringType Name { get; }
+    }
+
+    public interface IClassRetList : IQBBase
+    {
+        int Count { get; }
+        IClassRet GetAt(int index);
+    }
+
+    public interface ISalesRepQuery : IQBBase
+    {
+    }
+
+    public interface ISalesRepRet : IQBBase
+    {
+        IQBIDType ListID { get; }
+        IQBStringType Initial { get; }
+    }
+
+    public interface ISalesRepRetList : IQBBase
+    {
+        int Count { get; }
+        ISalesRepRet GetAt(int index);
+    }
+
+    public interface IPaymentMethodQuery : IQBBase
+    {
+    }
+
+    public interface IVendorQuery : IQBBase
+    {
+    }
+
+    public interface IVendorRet : IQBBase
+    {
+        IQBIDType ListID { get; }
+        IQBStringType Name { get; }
+        IQBBoolType IsSalesTaxAgency { get; }
+    }
+
+    public interface IVendorRetList : IQBBase
+    {
+        int Count { get; }
+        IVendorRet GetAt(int index);
+    }
+
+    public interface IItemQuery : IQBBase
+    {
+    }
+
+    public interface IORItemRetList : IQBBase
+    {
+        int Count { get; }
+        IORItemRet GetAt(int index);
+    }
+
+    public interface IORItemRet : IQBBase
+    {
+        IItemServiceRet ItemServiceRet { get; }
+        IItemNonInventoryRet ItemNonInventoryRet { get; }
+        IItemOtherChargeRet ItemOtherChargeRet { get; }
+        IItemInventoryRet ItemInventoryRet { get; }
+        IItemSubtotalRet ItemSubtotalRet { get; }
+        IItemDiscountRet ItemDiscountRet { get; }
+        IItemPaymentRet ItemPaymentRet { get; }
+        IItemSalesTaxRet ItemSalesTaxRet { get; }
+        IItemGroupRet ItemGroupRet { get; }
+    }
+
+    public interface IItemServiceRet : IQBBase
+    {
+        IQBIDType ListID { get; }
+        IQBStringType Name { get; }
+        IQBStringType FullName { get; }
+    }
+
+    public interface IItemNonInventoryRet : IQBBase
+    {
+        IQBIDType ListID { get; }
+        IQBStringType Name { get; }
+        IQBStringType FullName { get; }
+    }
+
+    public interface IItemOtherChargeRet : IQBBase
+    {
+        IQBIDType ListID { get; }
+        IQBStringType Name { get; }
+        IQBStringType FullName { get; }
+    }
+
+    public interface IItemInventoryRet : IQBBase
+    {
+        IQBIDType ListID { get; }
+        IQBStringType Name { get; }
+        IQBStringType FullName { get; }
+    }
+
+    public interface IItemSubtotalRet : IQBBase
+    {
+        IQBIDType ListID { get; }
+        IQBStringType Name { get; }
+    }
+
+    public interface IItemDiscountRet : IQBBase
+    {
+        IQBIDType ListID { get; }
+        IQBStringType Name { get; }
+        IQBStringType FullName { get; }
+    }
+
+    public interface IItemPaymentRet : IQBBase
+    {
+        IQBIDType ListID { get; }
+        IQBStringType Name { get; }
+    }
+
+    public interface IItemGroupRet : IQBBase
+    {
+        IQBIDType ListID { get; }
+        IQBStringType Name { get; }
+        IItemGroupLineList ItemGroupLineList { get; }
+    }
+
+    public interface IItemGroupLineList : IQBBase
+    {
+        int Count { get; }
+        IItemGroupLine GetAt(int index);
+    }
+
+    public interface IItemGroupLine : IQBBase
+    {
+        IQBBaseRef ItemRef { get; }
+        IQBQuanType Quantity { get; }
+    }
+
+    public interface IORCustomerListQuery : IQBBase
+    {
+        IBSTRList ListIDList { get; }
+        IBSTRList FullNameList { get; }
+    }
+
+    public interface ICustomerQuery : IQBBase
+    {
+        IORCustomerListQuery ORCustomerListQuery { get; }
+    }
+
+    public interface ICustomerRetList : IQBBase
+    {
+        int Count { get; }
+        ICustomerRet GetAt(int index);
+    }
+
+    public interface IAddress : IQBBase
+    {
+        IQBStringType Addr1 { get; }
+        IQBStringType Addr2 { get; }
+        IQBStringType City { get; }
+        IQBStringType State { get; }
+        IQBStringType PostalCode { get; }
+        IQBStringType Country { get; }
+    }
+
+    public interface ICreditCardInfo : IQBBase
+    {
+        IQBStringType CreditCardNumber { get; }
+        IQBIntType ExpirationMonth { get; }
+        IQBIntType ExpirationYear { get; }
+        IQBStringType NameOnCard { get; }
+        IQBStringType CreditCardAddress { get; }
+        IQBStringType CreditCardPostalCode { get; }
     }
 
     public interface ICustomerRet : IQBBase
     {
+        IQBIDType ListID { get; }
+        IQBStringType EditSequence { get; }
+        IQBStringType FullName { get; }
+        IQBStringType CompanyName { get; }
+        IQBStringType FirstName { get; }
+        IQBStringType LastName { get; }
+        IAddress BillAddress { get; }
+        IAddress ShipAddress { get; }
+        IQBStringType Phone { get; }
+        IQBStringType Email { get; }
+    }
+
+    public interface ICustomerAdd : IQBBase
+    {
+        IQBStringType Name { get; }
+        IQBStringType CompanyName { get; }
+        IQBStringType FirstName { get; }
+        IQBStringType LastName { get; }
+        IAddress BillAddress { get; }
+        IAddress ShipAddress { get; }
+        IQBStringType Phone { get; }
+        IQBStringType Email { get; }
+        IQBBaseRef CustomerTypeRef { get; }
+        IQBBaseRef TermsRef { get; }
+        IQBBaseRef SalesTaxCodeRef { get; }
+        IQBBaseRef ItemSalesTaxRef { get; }
+        ICreditCardInfo CreditCardInfo { get; }
+    }
+
+    public interface ICustomerMod : IQBBase
+    {
+        IQBIDType ListID { get; }
+        IQBStringType EditSequence { get; }
+        IQBStringType CompanyName { get; }
+        IQBStringType FirstName { get; }
+        IQBStringType LastName { get; }
+        IAddress BillAddress { get; }
+        IAddress ShipAddress { get; }
+        IQBStringType Phone { get; }
+        IQBStringType Email { get; }
+        IQBBaseRef CustomerTypeRef { get; }
+        IQBBaseRef TermsRef { get; }
+        IQBBaseRef SalesTaxCodeRef { get; }
+        IQBBaseRef ItemSalesTaxRef { get; }
+        ICreditCardInfo CreditCardInfo { get; }
     }
 
     public interface IPreferencesRet : IQBBase
