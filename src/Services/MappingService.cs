@@ -459,7 +459,7 @@ namespace DalbeVik.Services
 
             if (_merchant.Settings.DefaultCustomerType.IsNotNullOrEmpty())
             {
-                if (!_mapping.TermsList.ContainsKey(_merchant.Settings.DefaultCustomerTerms.NotNullToUpper()))
+                if (!_mapping.CustomerTypeList.ContainsKey(_merchant.Settings.DefaultCustomerType.NotNullToUpper()))
                     AddIssue(
                         "Unable to import because the Default Customer Type <strong>" +
                         _merchant.Settings.DefaultCustomerType.NotNullToUpper() +
