@@ -26,7 +26,8 @@
 //     not applied: whole records are answered.
 //   XxxAdd: stores the request as a record XxxRet (inner ...Add elements become ...Ret) with a
 //     new ListID, or TxnID and TxnNumber for transactions, EditSequence and times, and FullName
-//     after Name. Every ...Ref gets both ListID and FullName of the record it names.
+//     after Name. Every ...Ref gets both ListID and FullName of the record it names (by ListID any
+//     record; by FullName one of its kind: TaxVendorRef a VendorRet, ItemSalesTaxRef any item).
 //     A name in use gives status 3100, a reference to nothing 3140.
 //   XxxMod: finds the record by ListID or TxnID (3120 when missing), checks EditSequence (3200
 //     when stale), puts the request's elements in place of the record's and answers the record.
@@ -191,9 +192,10 @@ namespace QBFC13Lib
             {
                 string what = reference.Name.LocalName.Substring(0, reference.Name.LocalName.Length - 3);
                 string listId = (string)reference.Element("ListID"), fullName = (string)reference.Element("FullName");
-                XElement target = company.Elements().FirstOrDefault(candidate =>
-                    (what.EndsWith(candidate.Name.LocalName.Substring(0, candidate.Name.LocalName.Length - 3)) || IsOf(what.EndsWith("Item") ? "Item" : what, candidate.Name.LocalName)) &&
-                    (listId != null ? listId == (string)candidate.Element("ListID") : Same(fullName, candidate.Element("FullName"))));
+                XElement target = company.Elements().FirstOrDefault(candidate => listId != null
+                    ? listId == (string)candidate.Element("ListID")
+                    : Same(fullName, candidate.Element("FullName")) && (what.Contains("Item") ? IsOf("Item", candidate.Name.LocalName)
+                        : IsOf(what, candidate.Name.LocalName) || what.EndsWith(candidate.Name.LocalName.Substring(0, candidate.Name.LocalName.Length - 3))));
                 if (target == null)
                     throw new Failure(3140, "There is an invalid reference to QuickBooks " + what + " \"" + (listId ?? fullName) + "\" in the " + type +
                                             ". QuickBooks error message: Invalid argument. The specified record does not exist in the list.");
@@ -331,7 +333,7 @@ namespace QBFC13Lib
             switch (name)
             {
                 case "SetValue":
-                    _element.Value = Text(args[0]);
+                    _element.Value = method.DeclaringType == typeof(IQBDateType) ? Text(((DateTime)args[0]).Date) : Text(args[0]);
                     return null;
                 case "GetValue": return Parse(_element.Value, type);
                 case "ToXMLString": return "<?xml version=\"1.0\" ?>\n<QBXML>" + _element + "</QBXML>";
