@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
-using log4net;
 using System.Threading.Tasks;
+using log4net;
 using DalbeVik.RestObjects;
 using DalbeVik.ValueObjects;
 
@@ -13,6 +13,7 @@ namespace DalbeVik.Services
     public class ImportService
     {
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
         private readonly MerchantVo _merchant;
 
         public ImportService(MerchantVo merchant)
