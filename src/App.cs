@@ -16,6 +16,16 @@ namespace DalbeVik
         public static string DbDirectory =>
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "DalbeVik");
 
+        /// <summary>
+        ///     Sets log4net up from log4net.config beside the program: the log file
+        ///     dalbevik_v5.log.txt in DbDirectory, and the lines held for BriroRen.
+        /// </summary>
+        public static void ConfigureLogging()
+        {
+            log4net.GlobalContext.Properties["DbDirectory"] = DbDirectory;
+            log4net.Config.XmlConfigurator.Configure(new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.config")));
+        }
+
         [STAThread]
         public static void Main()
         {

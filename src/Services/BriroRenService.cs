@@ -19,6 +19,13 @@ namespace DalbeVik.Services
         public WebProxy WebProxy { get; set; }
 
         private const string ApiVersion = "2016-10-01";
+
+        /// <summary>
+        /// The server's address: the environment variable DALBEVIK_BRIROREN_URL when it is set.
+        /// </summary>
+        public static string BaseUrl => Environment.GetEnvironmentVariable("DALBEVIK_BRIROREN_URL").IsNullOrEmpty()
+            ? "https://secure.briroren.com"
+            : Environment.GetEnvironmentVariable("DALBEVIK_BRIROREN_URL").TrimEnd('/');
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         public static BriroRenService GetServiceForAccount(MerchantAccountVo account, WebProxy webProxy)
@@ -48,7 +55,7 @@ namespace DalbeVik.Services
             string jsonResponse = null;
             try
             {
-                var requestUrl = "https://secure.briroren.com" + path;
+                var requestUrl = BaseUrl + path;
                 var response = await client.DoPostAsync(requestUrl, parameters, parseNormally);
                 jsonResponse = response.Item2;
                 return await Task<T>.Factory.StartNew(() => JsonConvert.DeserializeObject<T>(jsonResponse, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }));
@@ -74,7 +81,7 @@ namespace DalbeVik.Services
                 if (qbRequest != null)
                     jsonRequest = await Task<string>.Factory.StartNew(() => JsonConvert.SerializeObject(qbRequest, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }));
 
-                var requestUrl = "https://secure.briroren.com" + path;
+                var requestUrl = BaseUrl + path;
                 var response = await client.DoPostAsync(requestUrl, jsonRequest, "application/json; charset=utf-8", parseNormally);
                 jsonResponse = response.Item2;
                 return await Task<T>.Factory.StartNew(() => JsonConvert.DeserializeObject<T>(jsonResponse, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }));
@@ -146,9 +153,17 @@ namespace DalbeVik.Services
 
         public async void SendLogMessagesAsync(QuickbooksLoggerRequest qbRequest)
         {
-            var qbResponse = await TalkToBriroRenAsync<QuickbooksBaseResponse>("/rest/merchant/quickbooks/logMessages", qbRequest);
-            if (qbResponse?.Success == false)
-                Log.Error("[UC] Logging: Error sending logs to BriroRen: " + qbResponse);
+            // An exception leaving an async void method would end the program.
+            try
+            {
+                var qbResponse = await TalkToBriroRenAsync<QuickbooksBaseResponse>("/rest/merchant/quickbooks/logMessages", qbRequest);
+                if (qbResponse?.Success == false)
+                    Log.Error("[UC] Logging: Error sending logs to BriroRen: " + qbResponse);
+            }
+            catch (Exception e)
+            {
+                Log.Error("[UC] Logging: Error sending logs to BriroRen: " + e.Message);
+            }
         }
 
         public async Task<OAuthTokenResponse> ExchangeAuthorizationCodeForAccessTokenAsync(string code)

@@ -1,6 +1,10 @@
-using System;
+using System.Collections.Generic;
+using System.Threading;
 using log4net.Appender;
 using log4net.Core;
+using DalbeVik.DAO;
+using DalbeVik.RestObjects;
+using DalbeVik.ValueObjects;
 
 namespace DalbeVik.Services
 {
@@ -10,6 +14,14 @@ namespace DalbeVik.Services
     /// </summary>
     public class InMemoryLog4NetAppender : AppenderSkeleton
     {
+        private static readonly List<string> Lines = new List<string>();
+
+        /// <summary>
+        /// True in the flow of a send, so the lines that sending logs itself wait for the next
+        /// send instead of starting one.
+        /// </summary>
+        private static readonly AsyncLocal<bool> Sending = new AsyncLocal<bool>();
+
         /// <summary>
         /// Set by long tasks (downloads, validation, import) while they run.
         /// </summary>
@@ -17,7 +29,23 @@ namespace DalbeVik.Services
 
         protected override void Append(LoggingEvent loggingEvent)
         {
-            throw new NotImplementedException("The BriroRen side (issue 3)");
+            // log4net calls Append for one event at a time.
+            Lines.Add(RenderLoggingEvent(loggingEvent));
+            if (DelayRunning || Sending.Value) return;
+
+            var request = new QuickbooksLoggerRequest { LogMessages = new List<string>(Lines) };
+            Lines.Clear();
+            MerchantAccountVo account = MerchantDao.GetMerchantAccount(MerchantDao.GetActiveMerchant());
+            if (account == null) return;
+            Sending.Value = true;
+            try
+            {
+                BriroRenService.GetServiceForAccount(account, MerchantDao.GetProxySettings().WebProxy).SendLogMessagesAsync(request);
+            }
+            finally
+            {
+                Sending.Value = false;
+            }
         }
     }
 }

@@ -421,7 +421,7 @@ namespace DalbeVik.Services {
                     try {
                         // The log file is sent from the database directory under this fixed name.
                         // The file is opened only when the case is posted.
-                        string logFilename = App.DbDirectory + "\\dalbevik_v5.log.txt";
+                        string logFilename = Path.Combine(App.DbDirectory, "dalbevik_v5.log.txt");
                         FileInfo logFile = new FileInfo(logFilename);
 
                         string activeMerchant = MerchantDao.GetActiveMerchant();
