@@ -23,9 +23,15 @@ namespace DalbeVik.Services
         /// <summary>
         /// The server's address: the environment variable DALBEVIK_BRIROREN_URL when it is set.
         /// </summary>
-        public static string BaseUrl => Environment.GetEnvironmentVariable("DALBEVIK_BRIROREN_URL").IsNullOrEmpty()
-            ? "https://secure.briroren.com"
-            : Environment.GetEnvironmentVariable("DALBEVIK_BRIROREN_URL").TrimEnd('/');
+        public static string BaseUrl
+        {
+            get
+            {
+                string url = Environment.GetEnvironmentVariable("DALBEVIK_BRIROREN_URL");
+                return url.IsNullOrEmpty() ? "https://secure.briroren.com" : url.TrimEnd('/');
+            }
+        }
+
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         public static BriroRenService GetServiceForAccount(MerchantAccountVo account, WebProxy webProxy)

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
 using CefSharp;
 using log4net;
 using Newtonsoft.Json.Linq;
@@ -170,6 +172,28 @@ namespace DalbeVik
             finally
             {
                 LogManager.GetRepository().ResetConfiguration();
+            }
+        }
+
+        [Test]
+        public void Logging_FailedSendLogsOneErrorAndNoMore()
+        {
+            AddAccount("DEMO1-CODE");
+            App.ConfigureLogging();
+            Environment.SetEnvironmentVariable("DALBEVIK_BRIROREN_URL", BriroRenTestServer.Url + "/nowhere");
+            try
+            {
+                LogManager.GetLogger(typeof(BriroRenSideTest)).Info("not delivered");
+                string logFile = Path.Combine(App.DbDirectory, "dalbevik_v5.log.txt");
+                Func<int> errors = () => Regex.Matches(File.ReadAllText(logFile), "Error sending logs to BriroRen").Count;
+                Assert.That(() => errors(), Is.EqualTo(1).After(10000, 100));
+                Thread.Sleep(500);
+                Assert.AreEqual(1, errors());
+            }
+            finally
+            {
+                LogManager.GetRepository().ResetConfiguration();
+                Environment.SetEnvironmentVariable("DALBEVIK_BRIROREN_URL", BriroRenTestServer.Url);
             }
         }
 
