@@ -90,7 +90,7 @@ namespace DalbeVik.DAO
         }
 
         /// <summary>
-        ///     Null when no merchant was ever made active; empty after the active one was deleted.
+        ///     Null when no merchant is active (the store reads a cleared one back as null).
         /// </summary>
         public static string GetActiveMerchant()
         {
