@@ -16,10 +16,23 @@ namespace DalbeVik
         public static string DbDirectory =>
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "DalbeVik");
 
+        /// <summary>
+        ///     Sets log4net up from log4net.config beside the program: the log file
+        ///     dalbevik_v5.log.txt in DbDirectory, and the lines held for BriroRen.
+        /// </summary>
+        public static void ConfigureLogging()
+        {
+            log4net.GlobalContext.Properties["DbDirectory"] = DbDirectory;
+            log4net.Config.XmlConfigurator.Configure(new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.config")));
+        }
+
         [STAThread]
         public static void Main()
         {
-            throw new NotImplementedException("Start the program: the window with the HTML interface (issue 6)");
+            ConfigureLogging();
+            Services.BriroRenService.RefreshAllAccessTokensAsync();
+            MainWindow.InitializeBrowser();
+            new System.Windows.Application().Run(new MainWindow());
         }
     }
 }

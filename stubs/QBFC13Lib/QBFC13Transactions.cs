@@ -4,23 +4,10 @@
 // replaces this folder.
 namespace QBFC13Lib
 {
-    public interface IQBQuanType : IBasicPropertyType
+    public partial interface IMsgSetRequest
     {
-        void SetValue(double val);
-    }
-
-    public interface IAddress : IQBBase
-    {
-        IQBStringType Addr1 { get; }
-        IQBStringType Addr2 { get; }
-        IQBStringType Addr3 { get; }
-        IQBStringType Addr4 { get; }
-        IQBStringType Addr5 { get; }
-        IQBStringType City { get; }
-        IQBStringType State { get; }
-        IQBStringType PostalCode { get; }
-        IQBStringType Country { get; }
-        IQBStringType Note { get; }
+        IInvoiceAdd AppendInvoiceAddRq();
+        ISalesReceiptAdd AppendSalesReceiptAddRq();
     }
 
     public interface ISalesReceiptAdd : IQBBase
