@@ -225,15 +225,17 @@ namespace DalbeVik.Services
                 if (qbItem.IsGroupItem())
                 {
                     // The order's amount is shared out over the members by their QuickBooks
-                    // prices (by quantity where none is known); the last takes what rounding left.
+                    // prices (by quantity unless every price is known); the last takes what
+                    // rounding left.
                     var members = qbItem.GroupLineItems
                         .Select(member => (part: mapping.ItemListByListId[member.ListId], quantity: item.Quantity * member.Quantity)).ToList();
-                    decimal priced = members.Sum(member => member.quantity * member.part.SalesPrice);
+                    bool byPrice = members.All(member => member.part.SalesPrice > 0m);
+                    decimal weights = members.Sum(member => member.quantity * (byPrice ? member.part.SalesPrice : 1m));
                     decimal total = item.Quantity * item.UnitCost, left = total;
                     for (int i = 0; i < members.Count; i++)
                     {
                         var (part, quantity) = members[i];
-                        decimal share = priced > 0m ? quantity * part.SalesPrice / priced : quantity / members.Sum(member => member.quantity);
+                        decimal share = quantity * (byPrice ? part.SalesPrice : 1m) / weights;
                         decimal amount = i == members.Count - 1 ? left : Math.Round(total * share, 2);
                         left -= amount;
                         AddLine(invoice, part, part.SalesDescription, amount, quantity, classListId, itemTaxCode, siteListId);

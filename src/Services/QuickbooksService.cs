@@ -120,7 +120,13 @@ namespace DalbeVik.Services
                     if (item.ItemServiceRet != null) AddItem(mapping, item.ItemServiceRet.ListID, item.ItemServiceRet.Name, item.ItemServiceRet.FullName, plain);
                     if (item.ItemNonInventoryRet != null) AddItem(mapping, item.ItemNonInventoryRet.ListID, item.ItemNonInventoryRet.Name, item.ItemNonInventoryRet.FullName, plain);
                     if (item.ItemOtherChargeRet != null) AddItem(mapping, item.ItemOtherChargeRet.ListID, item.ItemOtherChargeRet.Name, item.ItemOtherChargeRet.FullName, plain);
-                    if (item.ItemInventoryRet != null) AddItem(mapping, item.ItemInventoryRet.ListID, item.ItemInventoryRet.Name, item.ItemInventoryRet.FullName, plain);
+                    if (item.ItemInventoryRet != null)
+                    {
+                        // The price shares a group item's amount out over its members on import.
+                        QuickbooksItem inventory = AddItem(mapping, item.ItemInventoryRet.ListID, item.ItemInventoryRet.Name, item.ItemInventoryRet.FullName, plain);
+                        inventory.SalesPrice = (decimal)(item.ItemInventoryRet.SalesPrice?.GetValue() ?? 0);
+                        inventory.SalesDescription = item.ItemInventoryRet.SalesDesc?.GetValue();
+                    }
                     if (item.ItemDiscountRet != null) AddItem(mapping, item.ItemDiscountRet.ListID, item.ItemDiscountRet.Name, item.ItemDiscountRet.FullName, plain);
                     if (item.ItemPaymentRet != null) AddItem(mapping, item.ItemPaymentRet.ListID, item.ItemPaymentRet.Name, item.ItemPaymentRet.Name, plain);
                     if (item.ItemSubtotalRet != null)

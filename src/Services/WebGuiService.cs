@@ -1077,6 +1077,7 @@ namespace DalbeVik.Services {
                                     // import succeeded but the mark failed, the order is already
                                     // in QuickBooks and still stays in the cache.
                                     AppData.RemoveOrder(merchant.MerchantId, order);
+                                    MerchantDao.InsertUpdateOrders(merchant.MerchantId, AppData.GetOrdersNeedingExporting(merchant.MerchantId));
                                     await callback.ExecuteAsync("REMOVE " + order.OrderId);
                                 }
                                 else {

@@ -433,6 +433,8 @@ namespace QBFC13Lib
         IQBIDType ListID { get; }
         IQBStringType Name { get; }
         IQBStringType FullName { get; }
+        IQBStringType SalesDesc { get; }
+        IQBPriceType SalesPrice { get; }
     }
 
     public interface IItemSubtotalRet : IQBBase

@@ -10,6 +10,11 @@ namespace QBFC13Lib
         ISalesReceiptAdd AppendSalesReceiptAddRq();
     }
 
+    public interface IQBPriceType : IBasicPropertyType
+    {
+        double GetValue();
+    }
+
     public interface ISalesReceiptAdd : IQBBase
     {
         IQBBaseRef CustomerRef { get; }

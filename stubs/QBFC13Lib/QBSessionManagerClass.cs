@@ -28,7 +28,8 @@
 //     new ListID, or TxnID and TxnNumber for transactions, EditSequence and times, and FullName
 //     after Name. Every ...Ref gets both ListID and FullName of the record it names (by ListID any
 //     record; by FullName one of its kind: TaxVendorRef a VendorRet, ItemSalesTaxRef any item).
-//     A name in use gives status 3100, a reference to nothing 3140.
+//     A name in use gives status 3100, a reference to nothing 3140. A sale with lines gets
+//     QuickBooks' Subtotal, SalesTaxTotal and TotalAmount.
 //   XxxMod: finds the record by ListID or TxnID (3120 when missing), checks EditSequence (3200
 //     when stale), puts the request's elements in place of the record's and answers the record.
 // - The file is read for each DoRequests and written after a change, so every session of the
@@ -229,8 +230,27 @@ namespace QBFC13Lib
             record.AddFirst(new XElement(transaction ? "TxnID" : "ListID", id), new XElement("TimeCreated", Now()), new XElement("TimeModified", Now()),
                 new XElement("EditSequence", DateTimeOffset.Now.ToUnixTimeSeconds()), transaction ? new XElement("TxnNumber", next) : null);
             if (!transaction) CheckName(company, record);
+            else Totals(company, record);
             company.Add(record);
             return record;
+        }
+
+        /// <summary>
+        ///     QuickBooks' sums of a sale: Subtotal of its lines; SalesTaxTotal of the taxable lines
+        ///     (by the line's sales tax code, else its item's) at the rate of its tax item, or of a tax
+        ///     group's items together; TotalAmount.
+        /// </summary>
+        private static void Totals(XElement company, XElement record)
+        {
+            List<XElement> lines = record.Descendants().Where(e => e.Name.LocalName.EndsWith("LineRet") && e.Element("Amount") != null).ToList();
+            if (lines.Count == 0) return;
+            XElement Find(XElement reference) => reference == null ? null : company.Elements().FirstOrDefault(e => (string)e.Element("ListID") == (string)reference.Element("ListID"));
+            decimal Rate(XElement tax) => tax == null ? 0m : (decimal?)tax.Element("TaxRate") ?? tax.Descendants("ItemSalesTaxRef").Sum(member => Rate(Find(member)));
+            bool Taxable(XElement line) => (bool?)Find(line.Element("SalesTaxCodeRef") ?? Find(line.Element("ItemRef"))?.Element("SalesTaxCodeRef"))?.Element("IsTaxable") == true;
+            decimal subtotal = lines.Sum(line => (decimal)line.Element("Amount")), rate = Rate(Find(record.Element("ItemSalesTaxRef")));
+            decimal tax = Math.Round(lines.Where(Taxable).Sum(line => (decimal)line.Element("Amount")) * rate / 100m, 2, MidpointRounding.AwayFromZero);
+            record.Add(new XElement("Subtotal", subtotal), new XElement("SalesTaxPercentage", rate), new XElement("SalesTaxTotal", tax),
+                new XElement("TotalAmount", subtotal + tax));
         }
 
         private static XElement Mod(XElement company, XElement rq, string type)
