@@ -111,8 +111,8 @@ namespace DalbeVik.Services
                 InvoiceNumber = order.OrderId,
                 OrderDate = order.OrderDate,
                 PurchaseOrderNumber = order.PurchaseOrderNumber,
-                Memo = order.MerchantNotes,
-                ShippingNote = order.SpecialInstructions,
+                // QuickBooks keeps up to 4095 characters in the memo, but only 41 in an address note.
+                Memo = string.Join("\n", new[] { order.SpecialInstructions, order.MerchantNotes }.Where(note => note.IsNotNullOrEmpty())),
                 ClassListId = mapping.ClassList.Get(orderClass.NotNullToUpper()),
                 SalesRepListId = settings.ImportSalesRep ? mapping.SalesRepList.Get(order.SalesRepCode.NotNullToUpper()) : null,
                 TermsListId = asInvoice ? mapping.TermsList.Get(terms.NotNullToUpper()) : null,

@@ -503,7 +503,6 @@ namespace QBFC13Lib
         IQBStringType State { get; }
         IQBStringType PostalCode { get; }
         IQBStringType Country { get; }
-        IQBStringType Note { get; }
     }
 
     public interface ICreditCardInfo : IQBBase

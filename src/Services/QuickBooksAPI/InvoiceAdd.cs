@@ -88,7 +88,6 @@ namespace DalbeVik.Services.QuickBooksAPI
 			Set(bill.State, invoice.BillAddressState);
 			Set(bill.PostalCode, invoice.BillAddressPostalCode);
 			Set(bill.Country, invoice.BillAddressCountry);
-			Set(bill.Note, invoice.BillingNote);
 			Set(ship.Addr1, invoice.ShipAddressAddr1);
 			Set(ship.Addr2, invoice.ShipAddressAddr2);
 			Set(ship.Addr3, invoice.ShipAddressAddr3);
@@ -98,7 +97,6 @@ namespace DalbeVik.Services.QuickBooksAPI
 			Set(ship.State, invoice.ShipAddressState);
 			Set(ship.PostalCode, invoice.ShipAddressPostalCode);
 			Set(ship.Country, invoice.ShipAddressCountry);
-			Set(ship.Note, invoice.ShippingNote);
 		}
 	}
 }
