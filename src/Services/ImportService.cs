@@ -120,8 +120,7 @@ namespace DalbeVik.Services
                 DepositToAccountRefListId = asInvoice ? null : mapping.AccountList.Get(
                     BriroRenExtensions.Coalasce(order.PaymentMethodDepositToAccount, settings.DepositToAccount).NotNullToUpper()),
                 // The Canadian version taxes through the customer's and items' tax codes instead.
-                ItemSalesTaxRefListId = settings.CanadianVersion ? null : SalesTaxListId(order),
-                Tax = order.Tax
+                ItemSalesTaxRefListId = settings.CanadianVersion ? null : SalesTaxListId(order)
             };
 
             string[] bill = AddressLines(order.BillToCompany, order.BillToFirstName, order.BillToLastName, order.BillToAddress1, order.BillToAddress2);
