@@ -83,19 +83,21 @@ namespace QBFC13Lib
         rtPreferencesQueryRs,
         rtSalesRepQueryRs,
         rtTermsQueryRs,
-        rtVendorQueryRs
+        rtVendorQueryRs,
+        rtInvoiceAddRs,
+        rtSalesReceiptAddRs
     }
 
-    public enum ENAVSStreet { }
-    public enum ENAVSZip { }
+    public enum ENAVSStreet { avssPass, avssFail, avssNotAvailable }
+    public enum ENAVSZip { avszPass, avszFail, avszNotAvailable }
     public enum ENAgingReportBasis { }
     public enum ENAssignClassesTo { }
     public enum ENCalculateChargesFrom { }
-    public enum ENCardSecurityCodeMatch { }
+    public enum ENCardSecurityCodeMatch { cscmPass, cscmFail, cscmNotAvailable }
     public enum ENFirstDayOfWeek { }
     public enum ENIsTrackingSerialOrLotNumber { }
     public enum ENPaySalesTax { }
-    public enum ENPaymentStatus { }
+    public enum ENPaymentStatus { psCompleted, psUnknown }
     public enum ENSummaryReportBasis { }
 
     public interface QBSessionManager
@@ -304,6 +306,13 @@ namespace QBFC13Lib
 
     public interface ISalesReceiptLineAdd : IQBBase
     {
+        IQBBaseRef ItemRef { get; }
+        IQBStringType Desc { get; }
+        IQBQuanType Quantity { get; }
+        IQBBaseRef ClassRef { get; }
+        IQBAmountType Amount { get; }
+        IQBBaseRef InventorySiteRef { get; }
+        IQBBaseRef SalesTaxCodeRef { get; }
     }
 
     public interface IStandardTermsRet : IQBBase
@@ -424,6 +433,8 @@ namespace QBFC13Lib
         IQBIDType ListID { get; }
         IQBStringType Name { get; }
         IQBStringType FullName { get; }
+        IQBStringType SalesDesc { get; }
+        IQBPriceType SalesPrice { get; }
     }
 
     public interface IItemSubtotalRet : IQBBase
@@ -485,6 +496,9 @@ namespace QBFC13Lib
     {
         IQBStringType Addr1 { get; }
         IQBStringType Addr2 { get; }
+        IQBStringType Addr3 { get; }
+        IQBStringType Addr4 { get; }
+        IQBStringType Addr5 { get; }
         IQBStringType City { get; }
         IQBStringType State { get; }
         IQBStringType PostalCode { get; }
