@@ -87,7 +87,7 @@ namespace DalbeVik.Services
             mapping.NonTaxableCode = PreferencesQuery.DoPreferencesQuery(SessionManager)?.DefaultNonTaxableSalesTaxCodeRefFullName;
             foreach (AccountVo account in AccountQuery.DoAccountQuery(SessionManager)) mapping.AccountList[account.Name.NotNullToUpper()] = account.ListId;
             foreach (CustomerTypeVo type in CustomerTypeQuery.DoCustomerTypeQuery(SessionManager)) mapping.CustomerTypeList[type.Name.NotNullToUpper()] = type.ListId;
-            foreach (InventorySiteVo site in InventorySiteQuery.DoInventorySiteQuery(SessionManager)) mapping.InventorySites[site.Name.NotNullToUpper()] = site.ListId;
+            foreach (InventorySiteVo site in InventorySiteQuery.DoInventorySiteQuery(SessionManager)) mapping.InventorySites[site.Name] = site.ListId;
             foreach (SalesTaxGroupVo group in SalesTaxGroupQuery.DoItemSalesTaxGroupQuery(SessionManager)) mapping.TaxListByName[group.Name.NotNullToUpper()] = group.ListId;
             foreach (QuickbooksVendor vendor in QueryVendorList()) mapping.VendorDictionary[vendor.Name.NotNullToUpper()] = vendor.ListId;
 

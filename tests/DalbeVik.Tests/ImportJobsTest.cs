@@ -138,7 +138,7 @@ namespace DalbeVik
             {
                 "CONSULT 50", "SHIRT 20", "MUG 8", "SHIRT 0", "MUG 0", "GIFTCHG 5", "GIFTWRAP 3", "buySAFE 1.5", "Gift Certificate -10", "SURCHARGE 2"
             }, Lines(cod));
-            Assert.AreEqual("MAIN", (string)cod.Descendants("InventorySiteRef").Single().Element("FullName"));
+            Assert.AreEqual("Main", (string)cod.Descendants("InventorySiteRef").Single().Element("FullName"));
             Assert.AreEqual(totals["DEMO2-2002"], (decimal)cod.Element("TotalAmount"));
             Assert.AreEqual("COD", Ref(cod, "TermsRef"));
             Assert.AreEqual("JD", Ref(cod, "SalesRepRef"));
