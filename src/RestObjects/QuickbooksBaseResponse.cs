@@ -11,12 +11,8 @@ namespace DalbeVik.RestObjects;
 
 public class QuickbooksBaseResponse
 {
-    /// <summary>
-    /// MetaData has no setter, so Newtonsoft will not fill it from JSON by default and it stays
-    /// null after deserialization.
-    /// </summary>
     [JsonProperty("metadata")]
-    public QuickbooksResponseMetaData MetaData { get; }
+    public QuickbooksResponseMetaData MetaData { get; set; }
 
     [JsonProperty("error")] public QuickbooksResponseError Error { get; set; }
 
@@ -30,11 +26,8 @@ public class QuickbooksBaseResponse
 
 public class QuickbooksResponseMetaData
 {
-    /// <summary>
-    /// As with MetaData, the getter-only ResultSet is left null by default deserialization.
-    /// </summary>
     [JsonProperty("resultset")]
-    public QuickbooksResponseResultSet ResultSet { get; }
+    public QuickbooksResponseResultSet ResultSet { get; set; }
 
     public override string ToString()
     {
@@ -44,17 +37,14 @@ public class QuickbooksResponseMetaData
 
 public class QuickbooksResponseResultSet
 {
-    /// <summary>
-    /// Count, Offset and Limit are getter-only and so stay 0 unless set some other way.
-    /// </summary>
     [JsonProperty("count")]
-    public int Count { get; }
+    public int Count { get; set; }
 
     [JsonProperty("offset")]
-    public int Offset { get; }
+    public int Offset { get; set; }
 
     [JsonProperty("limit")]
-    public int Limit { get; }
+    public int Limit { get; set; }
 
     public override string ToString()
     {

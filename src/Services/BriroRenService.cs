@@ -136,6 +136,13 @@ namespace DalbeVik.Services
         {
             Log.Debug("[UC] GetSingleOrder [" + orderId + "]");
             var qbResponse = await TalkToBriroRenAsync<QuickbooksOrdersResponse>("/rest/merchant/quickbooks/orders/" + orderId);
+
+            if (!qbResponse.Success)
+            {
+                Log.Error("[UC] GetSingleOrder: Error retrieving order from BriroRen: " + qbResponse);
+                throw new Exception(qbResponse.Error.UserMessage);
+            }
+
             return qbResponse.Orders.Count > 0 ? qbResponse.Orders[0] : null;
         }
 

@@ -757,7 +757,7 @@ namespace DalbeVik.Services
                         }
 
                         if (BriroRenExtensions.EqualsIgnoreCase("Credit Card", _order.PaymentMethod) &&
-                            _mapping.PaymentMethodList.ContainsKey(_order.CardType.ToUpper()))
+                            _mapping.PaymentMethodList.ContainsKey(_order.CardType.NotNullToUpper()))
                         {
                             _order.PaymentMethodAccountingCode = _order.CardType.ToUpper();
                         }

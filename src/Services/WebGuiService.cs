@@ -477,11 +477,17 @@ namespace DalbeVik.Services {
                             postData.Add("description", description);
                             postData.Add("email", email);
 
-                            QuickbooksSupportCaseResponse qbResponse =
-                                await
-                                    BriroRenService.GetServiceForAccount(account, proxySettings?.WebProxy)
-                                        .PostLogToBriroRenAsync<QuickbooksSupportCaseResponse>(postData, registryFile,
-                                            logFile, null);
+                            QuickbooksSupportCaseResponse qbResponse;
+                            try {
+                                qbResponse =
+                                    await
+                                        BriroRenService.GetServiceForAccount(account, proxySettings?.WebProxy)
+                                            .PostLogToBriroRenAsync<QuickbooksSupportCaseResponse>(postData, registryFile,
+                                                logFile, null);
+                            } finally {
+                                // The temporary file is deleted whether or not posting succeeded.
+                                registryFile.Delete();
+                            }
                             if (qbResponse != null && qbResponse.Success) {
                                 response = WebGuiResponse.Good(qbResponse);
                             }
@@ -490,10 +496,6 @@ namespace DalbeVik.Services {
                                     WebGuiResponse.Bad(
                                         "Could not create support case with BriroRen.  Please contact them personally.");
                             }
-
-                            // The temporary file is deleted only on this path. If posting throws,
-                            // the file is left in the temp folder.
-                            registryFile.Delete();
                         }
 
                         await callback.ExecuteAsync(response);
@@ -1093,8 +1095,9 @@ namespace DalbeVik.Services {
                             }
                         }
                         else {
-                            // A failed recheck sends nothing back to the UI in this branch.
+                            // A failed recheck sends the order back with its mapping issues.
                             Log.Warn("[UI] ImportOrders: Order " + order.OrderId + " failed validation. Import aborted.");
+                            await callback.ExecuteAsync(WebGuiResponse.Good(order));
                         }
                     } catch (Exception e) {
                         Log.Error("[UI] ImportOrders: Error during import routine for order [" + orderId + "]", e);
@@ -1340,7 +1343,7 @@ namespace DalbeVik.Services {
 
                         // The active merchant is read again here, but GetActiveMerchant above has
                         // already used the same id to open a QuickBooks connection. That
-                        // connection is closed by the finally block only when this method has one.
+                        // connection is closed by the finally block.
                         string activeMerchant = MerchantDao.GetActiveMerchant();
                         if (activeMerchant == null) {
                             string response =
@@ -1383,6 +1386,8 @@ namespace DalbeVik.Services {
                     } catch (Exception e) {
                         Log.Error("[UI] MapToExistingCustomer: Error in UI Layer: " + e.Message, e);
                         await callback.ExecuteAsync(WebGuiResponse.Err("Map to Existing Customer", e));
+                    } finally {
+                        merchant?.DisconnectQuickBooks();
                     }
                 }
             });
@@ -1530,12 +1535,18 @@ namespace DalbeVik.Services {
             ProxySettingsVo proxySettings = MerchantDao.GetProxySettings();
             MerchantVo merchant = new MerchantVo(merchantId, account, settings, proxySettings);
             QuickbooksService quickbooks = new QuickbooksService(settings.CanadianVersion ? "CA" : "US");
-            // The connection is opened before the lookup data is loaded. If loading throws, this
-            // method exits and no caller receives the open service.
+            // The connection is opened before the lookup data is loaded. If loading throws, it is
+            // closed here, since no caller receives the open service.
             quickbooks.Connect();
             // Cached mappings are used when they exist, so this does not reload from QuickBooks
             // each time. The lookup opens its own short session when it has to load.
-            MappingVo mapping = GetLookupData(false);
+            MappingVo mapping;
+            try {
+                mapping = GetLookupData(false);
+            } catch {
+                quickbooks.Disconnect();
+                throw;
+            }
             merchant.Mapping = mapping;
             merchant.Quickbooks = quickbooks;
             return merchant;

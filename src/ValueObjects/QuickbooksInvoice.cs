@@ -166,14 +166,13 @@ namespace DalbeVik.ValueObjects
     }
 
     /// <summary>
-    /// The properties are get-only with no constructor, so every instance keeps null descriptions
-    /// and a zero quantity.
+    /// One group line of an invoice: the group item's ListID, its description and quantity.
     /// </summary>
     public class QuickbooksInvoiceLineGroup
     {
-        public string Description { get; }
-        public string ItemRefListId { get; }
-        public decimal Quantity { get; }
+        public string Description { get; set; }
+        public string ItemRefListId { get; set; }
+        public decimal Quantity { get; set; }
     }
 
     /// <summary>

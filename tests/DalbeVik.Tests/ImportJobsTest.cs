@@ -105,6 +105,10 @@ namespace DalbeVik
             Assert.IsNull(Sale("DEMO1-1002"));
             CollectionAssert.AreEqual(new[] { "DEMO1-1002", "DEMO1-1003" }, MerchantDao.GetOrders("DEMO1").Select(order => order.OrderId));
             CollectionAssert.AreEqual(new[] { "DEMO1-1002", "DEMO1-1003" }, ServerOrders());
+            // Imported alone, the order failing its recheck comes back with its issues.
+            JToken alone = JObject.Parse(Run(cb => _service.ImportOrderAsync("DEMO1-1002", cb)).Single())["Payload"];
+            Assert.False((bool)alone["validated"]);
+            Assert.IsNotEmpty(alone["mapping_issues"]);
         }
 
         [Test]

@@ -71,12 +71,19 @@ namespace DalbeVik.Services.QuickBooksAPI
 			var sessionManager = (QBSessionManager)Activator.CreateInstance(sessionManagerType);
 			sessionManager.OpenConnection("UCBOOK", "DalbeVik");
 			sessionManager.BeginSession("", ENOpenMode.omDontCare);
-			
-			// The query returns the group value object, not its ListID; the assertion only checks
-			// that some group was found.
-			var listID = ItemSalesTaxGroupQuery.DoItemSalesTaxGroupQueryByName(sessionManager, "Ca+Salinas");
-			Console.WriteLine($"ListID=[{listID}]");
-			Assert.NotNull(listID);
+			try
+			{
+				// The query returns the group value object, not its ListID; the assertion only checks
+				// that some group was found.
+				var listID = ItemSalesTaxGroupQuery.DoItemSalesTaxGroupQueryByName(sessionManager, "Ca+Salinas");
+				Console.WriteLine($"ListID=[{listID}]");
+				Assert.NotNull(listID);
+			}
+			finally
+			{
+				sessionManager.EndSession();
+				sessionManager.CloseConnection();
+			}
 		}
 	}
 }

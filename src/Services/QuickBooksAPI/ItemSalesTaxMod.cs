@@ -83,10 +83,18 @@ namespace DalbeVik.Services.QuickBooksAPI
 			var sessionManager = (QBSessionManager)Activator.CreateInstance(sessionManagerType);
 			sessionManager.OpenConnection("UCBOOK", "DalbeVik");
 			sessionManager.BeginSession("", ENOpenMode.omDontCare);
-			// The item is queried first to get its current EditSequence, which the update
-			// requires.
-			var foo = ItemSalesTaxQuery.DoItemSalesTaxQuery(sessionManager, "8000074B-1498128744");
-			ItemSalesTaxMod.DoItemSalesTaxMod(sessionManager, "8000074B-1498128744", foo.EditSequence, 9.99);
+			try
+			{
+				// The item is queried first to get its current EditSequence, which the update
+				// requires.
+				var foo = ItemSalesTaxQuery.DoItemSalesTaxQuery(sessionManager, "8000074B-1498128744");
+				ItemSalesTaxMod.DoItemSalesTaxMod(sessionManager, "8000074B-1498128744", foo.EditSequence, 9.99);
+			}
+			finally
+			{
+				sessionManager.EndSession();
+				sessionManager.CloseConnection();
+			}
 		}
 	}
 }
