@@ -34,6 +34,9 @@ namespace DalbeVik.Services
 
             _mapping = _merchant.Mapping;
             _nonTaxableCode = _mapping.NonTaxableCode.NotNullToUpper();
+            // The customer screens call GetCustomerTaxCode and LookupLegacyTaxListID without
+            // validating, so the order's tax code is set here as well.
+            _legacyTaxQuickbooksCode = ImportService.DetermineLegacyTaxCode(_order, false);
             // Customer profiles tracked separately ignore ImportIndividualAs, so they are never
             // merged into the singleton customer.
             _importIndividualAs = _order?.CustomerProfile?.TrackSeparately == true ? null : _merchant.Settings.ImportIndividualAs;
@@ -463,9 +466,8 @@ namespace DalbeVik.Services
                     AddIssue(
                         "Unable to import because the Default Customer Type <strong>" +
                         _merchant.Settings.DefaultCustomerType.NotNullToUpper() +
-                        "</strong> is not configured in your QuickBooks.  Please configure this sales rep in QuickBooks or remove this default from your DalbeVik settings.",
-                        "Customer", ucOid: _merchant.Settings.DefaultSalesRep.NotNullToUpper(),
-                        resolution: MappingIssue.Resolution.CreateQuickBooksSalesRep);
+                        "</strong> is not configured in your QuickBooks.  Please configure this customer type in QuickBooks or remove this default from your DalbeVik settings.",
+                        "Customer", ucOid: _merchant.Settings.DefaultCustomerType.NotNullToUpper());
                 else
                     Log.Debug("[MS] Found Default Customer Type [" + _merchant.Settings.DefaultCustomerType +
                               "] in QuickBooks.  Customer Type appears okay.");
@@ -481,9 +483,9 @@ namespace DalbeVik.Services
                     AddIssue(
                         "Unable to import because the Default Customer Sales Rep <strong>" +
                         _merchant.Settings.DefaultSalesRep.NotNullToUpper() +
-                        "</strong> is not configured in your QuickBooks.  Please configure this sa under Lists &rarr; Customer & Vendor Profile Lists &rarr; Terms Lists in QuickBooks or remove this default from your DalbeVik settings.",
-                        "Terms", ucOid: _merchant.Settings.DefaultCustomerTerms.NotNullToUpper(),
-                        resolution: MappingIssue.Resolution.CreateQuickBooksTerms);
+                        "</strong> is not configured in your QuickBooks.  Please configure this sales rep under Lists &rarr; Customer & Vendor Profile Lists &rarr; Sales Rep List in QuickBooks or remove this default from your DalbeVik settings.",
+                        "Sales Rep", ucOid: _merchant.Settings.DefaultSalesRep.NotNullToUpper(),
+                        resolution: MappingIssue.Resolution.CreateQuickBooksSalesRep);
                 else
                     Log.Debug("[MS] Found Default Customer Terms [" + _merchant.Settings.DefaultCustomerTerms +
                               "] in QuickBooks.  Terms appear okay.");

@@ -819,7 +819,7 @@ namespace DalbeVik.Services {
                         Log.Debug(order.ToString());
                         try {
                             // create tax rates as needed.
-                            if (merchant.Settings.UseLegacyTaxCodeMethod == false) {
+                            if (merchant.Settings.UseAvatax == false && merchant.Settings.UseLegacyTaxCodeMethod == false) {
                                 TaxService taxService = new TaxService {
                                     QbSessionManager = quickbooks.SessionManager,
                                     TaxListByName = merchant.Mapping.TaxListByName,

@@ -140,7 +140,7 @@ namespace DalbeVik
         [Test]
         public void ValidateOneOrderRecordsWhatTheCompanyLacks()
         {
-            Settings(s => { s.ImportSalesRep = s.ImportTerms = s.UseLegacyTaxCodeMethod = true; });
+            Settings(s => { s.ImportSalesRep = s.ImportTerms = s.UseLegacyTaxCodeMethod = true; s.DefaultSalesRep = "NOBODY"; });
 
             Good(RecordingCallback.Run(cb => _service.ValidateOrderAsync("C1", cb)).Single());
 
@@ -148,11 +148,16 @@ namespace DalbeVik
             {
                 MappingIssue.Resolution.AddQuickBooksCode, MappingIssue.Resolution.CreateQuickBooksInventorySite, MappingIssue.Resolution.CreateQuickBooksCoupon,
                 MappingIssue.Resolution.CreateBriroRenShippingMethodAccountingCode, MappingIssue.Resolution.CreateBriroRenTaxCode,
-                MappingIssue.Resolution.CreateQuickBooksSalesRep, MappingIssue.Resolution.CreateQuickBooksTerms, MappingIssue.Resolution.None,
+                MappingIssue.Resolution.CreateQuickBooksSalesRep, MappingIssue.Resolution.CreateQuickBooksSalesRep, MappingIssue.Resolution.CreateQuickBooksTerms, MappingIssue.Resolution.None,
                 MappingIssue.Resolution.CreateQuickBooksGiftCharge, MappingIssue.Resolution.CreateQuickBooksGiftWrap, MappingIssue.Resolution.CreateBriroRenSurcharge,
                 MappingIssue.Resolution.CreateQuickBooksPayment, MappingIssue.Resolution.CreateQuickBooksDepositAccount, MappingIssue.Resolution.ReviewCustomerNoMatch
             }, Issues("C1"));
             Assert.False(Order("C1").Validated);
+
+            // With AvaTax on, validating adds no tax items to QuickBooks.
+            Settings(s => s.UseAvatax = true);
+            Good(RecordingCallback.Run(cb => _service.ValidateOrderAsync("A1", cb)).Single());
+            Assert.IsNull(Record("ItemSalesTaxRet", "SALINAS"));
         }
 
         [Test]
@@ -177,6 +182,11 @@ namespace DalbeVik
             XElement updated = Record("CustomerRet", "Jane Smith");
             Assert.AreEqual("other@example.com", (string)updated.Element("Email"));
             Assert.AreEqual("1577836801", (string)updated.Element("EditSequence"));
+
+            // Only customers of orders without a tax code are marked non-taxable.
+            Settings(s => s.MarkCustomerNontaxable = true);
+            Good(RecordingCallback.Run(cb => _service.UpdateExistingCustomerAsync("A1", jane, cb)).Single());
+            Assert.AreEqual("TAX", (string)Record("CustomerRet", "Jane Smith").Element("SalesTaxCodeRef").Element("FullName"));
         }
 
         [Test]
