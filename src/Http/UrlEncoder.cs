@@ -45,25 +45,23 @@ namespace DalbeVik.Http {
         public static string Encode(string s) {
             var sb = new StringBuilder(s.Length);
             foreach (var chr in s) {
-                var lowerCaseChar = chr;
-                if (lowerCaseChar < DontNeedEncoding.Length && DontNeedEncoding.Get(lowerCaseChar)) {
-                    if (lowerCaseChar == ' ') {
-                        lowerCaseChar = '+';
+                var ch = chr;
+                if (ch < DontNeedEncoding.Length && DontNeedEncoding.Get(ch)) {
+                    if (ch == ' ') {
+                        ch = '+';
                     }
 
-                    sb.Append(lowerCaseChar);
+                    sb.Append(ch);
                     continue;
                 }
 
                 // Each UTF-16 char is encoded on its own, so half of a surrogate pair becomes the
                 // UTF-8 replacement bytes rather than the real character.
-                foreach (var encodedByte in Encoding.UTF8.GetBytes(lowerCaseChar.ToString())) {
+                foreach (var encodedByte in Encoding.UTF8.GetBytes(ch.ToString())) {
                     sb.Append('%');
                     // High nibble first. For byte 0x26 this gives '2' and then '6'.
-                    var charToAppend = Hex[encodedByte >> 4 & 15];
-                    sb.Append(charToAppend);
-                    charToAppend = Hex[encodedByte & 15];
-                    sb.Append(charToAppend);
+                    sb.Append(Hex[encodedByte >> 4 & 15]);
+                    sb.Append(Hex[encodedByte & 15]);
                 }
             }
 

@@ -36,23 +36,20 @@ namespace DalbeVik.Services
 
         public static BriroRenService GetServiceForAccount(MerchantAccountVo account, WebProxy webProxy)
         {
-            BriroRenService retVal = new BriroRenService
+            return new BriroRenService
             {
                 OAuthCode = account.AccessToken,
                 WebProxy = webProxy
             };
-
-            return retVal;
         }
 
         public static BriroRenService GetServiceForAccount(string oAuthCode, WebProxy webProxy)
         {
-            BriroRenService retVal = new BriroRenService
+            return new BriroRenService
             {
                 OAuthCode = oAuthCode,
                 WebProxy = webProxy
             };
-            return retVal;
         }
 
         private async Task<T> TalkToBriroRenAsync<T>(string path, List<NvPair> parameters, HashSet<int> parseNormally = null)
@@ -190,8 +187,7 @@ namespace DalbeVik.Services
             };
 
             var parseNormally = new HashSet<int> { 400 };
-            var retVal = await TalkToBriroRenAsync<OAuthTokenResponse>("/rest/v2/oauth/token", parameters, parseNormally);
-            return retVal;
+            return await TalkToBriroRenAsync<OAuthTokenResponse>("/rest/v2/oauth/token", parameters, parseNormally);
         }
 
         public async Task<OAuthTokenResponse> RefreshAccessTokenAsync(string refreshToken)
@@ -204,8 +200,7 @@ namespace DalbeVik.Services
             };
 
             var parseNormally = new HashSet<int> { 400 };
-            var retVal = await TalkToBriroRenAsync<OAuthTokenResponse>("/rest/v2/oauth/token", parameters, parseNormally);
-            return retVal;
+            return await TalkToBriroRenAsync<OAuthTokenResponse>("/rest/v2/oauth/token", parameters, parseNormally);
         }
 
         public static async void RefreshAllAccessTokensAsync()
@@ -220,8 +215,8 @@ namespace DalbeVik.Services
                     {
                         if (account.RefreshToken.IsNotNullOrEmpty())
                         {
-                            BriroRenService ucService = BriroRenService.GetServiceForAccount(account.AccessToken, proxySettings.WebProxy);
-                            OAuthTokenResponse tokenResponse = await ucService.RefreshAccessTokenAsync(account.RefreshToken);
+                            BriroRenService service = BriroRenService.GetServiceForAccount(account.AccessToken, proxySettings.WebProxy);
+                            OAuthTokenResponse tokenResponse = await service.RefreshAccessTokenAsync(account.RefreshToken);
                             if (tokenResponse == null)
                             {
                                 Log.Error("Account [" + account.MerchantId + "]: RefreshToken Failed with the following: No usable response from the server.");

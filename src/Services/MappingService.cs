@@ -162,7 +162,7 @@ namespace DalbeVik.Services
                         "Unable to import order because item [<strong>" + item.ItemId +
                         "</strong>] has a Quickbooks code [<strong>" + item.QbClass +
                         "</strong>] that was not found in your Quickbooks.", "Item", item.QbClass,
-                        item.ItemReferenceOid.ToString() ?? "", MappingIssue.Resolution.AddQuickBooksCode);
+                        item.ItemReferenceOid.ToString(), MappingIssue.Resolution.AddQuickBooksCode);
                 }
             }
 
@@ -184,7 +184,7 @@ namespace DalbeVik.Services
                         "Unable to import order because item [<strong>" + item.ItemId +
                         "</strong>] is not configured in Quickbooks.  Inside of QuickBooks you need to configure item [<strong>" +
                         item.ItemId + "</strong>] to resolve this problem.  Please see the online Help.  The steps for this will depend on whether you track inventory or not.",
-                        "Item", item.QbClass, item.ItemReferenceOid.ToString() ?? "",
+                        "Item", item.QbClass, item.ItemReferenceOid.ToString(),
                         MappingIssue.Resolution.CreateQuickBooksItem);
                 }
                 else
@@ -213,7 +213,7 @@ namespace DalbeVik.Services
                                     "Unable to import order because the group configuration on [" + qbItem.Name +
                                     "] is incorrect.  Within QuickBooks, the item has a line item [" + lineItem.ListId +
                                     "] that could not be retrieved.  Please check your QuickBooks item configuration.",
-                                    "Item", null, item.ItemReferenceOid.ToString() ?? "");
+                                    "Item", null, item.ItemReferenceOid.ToString());
                             }
                         }
                     }
@@ -265,20 +265,20 @@ namespace DalbeVik.Services
         /// Validate return true.
         /// </summary>
         private void AddIssue(string message, string mapping = "General", string qbCode = null,
-            string ucOid = null, MappingIssue.Resolution resolution = MappingIssue.Resolution.None)
+            string briroRenOid = null, MappingIssue.Resolution resolution = MappingIssue.Resolution.None)
         {
             _order.MappingIssues.Add(new MappingIssue
             {
                 Mapping = mapping,
                 Message = message,
                 QuickbooksCode = qbCode,
-                BriroRenOid = ucOid,
+                BriroRenOid = briroRenOid,
                 SuggestedResolution = resolution
             });
         }
 
         /// <summary>
-        ///     Gets a quickbooks item by checking the ItemMap and FullItemMap.
+        ///     Gets a quickbooks item by checking ItemByFullName, then ItemByName.
         /// </summary>
         /// <param name="name"></param>
         /// <returns>Returns the QuickbooksItem or null.</returns>
@@ -333,7 +333,7 @@ namespace DalbeVik.Services
                 AddIssue(
                     "Unable to import order because accounting code for discount [" + e.Coupon.CouponCode +
                     "] is not configured in BriroRen.  To fix this problem log in to BriroRen, go to Configuration &rarr; Checkout &rarr; Coupons, edit your Coupon and assign the QuickBooks code.  After you have edited the coupon, re-validate your orders.",
-                    "Coupon", ucOid: e.Coupon.CouponCode,
+                    "Coupon", briroRenOid: e.Coupon.CouponCode,
                     resolution: MappingIssue.Resolution.CreateBriroRenCouponAccountingCode);
             else
                 AddIssue(
@@ -383,7 +383,7 @@ namespace DalbeVik.Services
                     "</strong>] is configured in BriroRen. <ol><li>In BriroRen, go to Configuration &rarr; Checkout &rarr; Shipping &rarr; Methods.</li><li>Edit [<strong>" +
                     e.ShippingMethod +
                     "</strong>] &rarr; Other tab and provide a QuickBooks Code.</li><li>This code needs to reside in your QuickBooks within List &rarr; Item List so that DalbeVik can add it as a <strong>line item</strong>.</li><li>You may view and edit your QuickBooks Shipping Methods in QuickBooks via menus Lists &rarr; Item Lists.</li><li>Do <span style='color:red'>NOT</span> use the <strong>Ship Via</strong> lists under Lists &rarr; Customer and Vendor Profile Lists &rarr; Ship Via List as they do not allow for price overrides.</li><li>After updating your BriroRen shipping method, <strong>re-download</strong> your orders to bring down the updated information.</li></ol>",
-                    "Shipping Method", ucOid: e.ShippingMethod,
+                    "Shipping Method", briroRenOid: e.ShippingMethod,
                     resolution: MappingIssue.Resolution.CreateBriroRenShippingMethodAccountingCode);
             else
                 AddIssue(
@@ -446,7 +446,7 @@ namespace DalbeVik.Services
                             .Aggregate(message, (current, term) => current + " [" + term + "]");
                         message += "<br>";
                     }
-                    AddIssue(message, "Terms", ucOid: _merchant.Settings.DefaultCustomerTerms.NotNullToUpper(),
+                    AddIssue(message, "Terms", briroRenOid: _merchant.Settings.DefaultCustomerTerms.NotNullToUpper(),
                         resolution: MappingIssue.Resolution.CreateQuickBooksTerms);
                 }
                 else
@@ -467,7 +467,7 @@ namespace DalbeVik.Services
                         "Unable to import because the Default Customer Type <strong>" +
                         _merchant.Settings.DefaultCustomerType.NotNullToUpper() +
                         "</strong> is not configured in your QuickBooks.  Please configure this customer type in QuickBooks or remove this default from your DalbeVik settings.",
-                        "Customer", ucOid: _merchant.Settings.DefaultCustomerType.NotNullToUpper());
+                        "Customer", briroRenOid: _merchant.Settings.DefaultCustomerType.NotNullToUpper());
                 else
                     Log.Debug("[MS] Found Default Customer Type [" + _merchant.Settings.DefaultCustomerType +
                               "] in QuickBooks.  Customer Type appears okay.");
@@ -484,7 +484,7 @@ namespace DalbeVik.Services
                         "Unable to import because the Default Customer Sales Rep <strong>" +
                         _merchant.Settings.DefaultSalesRep.NotNullToUpper() +
                         "</strong> is not configured in your QuickBooks.  Please configure this sales rep under Lists &rarr; Customer & Vendor Profile Lists &rarr; Sales Rep List in QuickBooks or remove this default from your DalbeVik settings.",
-                        "Sales Rep", ucOid: _merchant.Settings.DefaultSalesRep.NotNullToUpper(),
+                        "Sales Rep", briroRenOid: _merchant.Settings.DefaultSalesRep.NotNullToUpper(),
                         resolution: MappingIssue.Resolution.CreateQuickBooksSalesRep);
                 else
                     Log.Debug("[MS] Found Default Customer Terms [" + _merchant.Settings.DefaultCustomerTerms +
@@ -507,7 +507,7 @@ namespace DalbeVik.Services
                     AddIssue(
                         "Unable to import because the terms " + terms.NotNullToUpper() +
                         ".  They are not configured in your QuickBooks.  Please configure this term under Lists &rarr; Customer & Vendor Profile Lists &rarr; Terms Lists in QuickBooks.",
-                        "Terms", ucOid: terms.NotNullToUpper(), resolution: MappingIssue.Resolution.CreateQuickBooksTerms);
+                        "Terms", briroRenOid: terms.NotNullToUpper(), resolution: MappingIssue.Resolution.CreateQuickBooksTerms);
                 else
                     Log.Debug("[MS] Found Terms [" + terms + "] in QuickBooks.  Terms appear okay.");
             }
@@ -1111,7 +1111,7 @@ namespace DalbeVik.Services
         }
 
         private void ValidateCustomerBySingleton(RestOrder order, string importIndividualAs, string customerTaxCode,
-            string legacyTaxListID, ICreditCardInformation creditCardInfo)
+            string taxListID, ICreditCardInformation creditCardInfo)
         {
             QuickbooksInvoice invoice = new QuickbooksInvoice
             {
@@ -1127,7 +1127,7 @@ namespace DalbeVik.Services
             // link that order instead.
             order.CustomerListId = _merchant.Quickbooks.AddCustomerCompany(
                 CustomerFormattedFields.CreateWithOnlyCompanyPopulated(importIndividualAs), customerTaxCode,
-                legacyTaxListID, invoice,
+                taxListID, invoice,
                 _mapping.FindDefaultCustomerTerms(_merchant.Settings.DefaultCustomerTerms),
                 _mapping.FindDefaultCustomerType(_merchant.Settings.DefaultCustomerType)).GetValue();
         }
@@ -1180,8 +1180,8 @@ namespace DalbeVik.Services
 
         public string GetCustomerTaxCode()
         {
-            // Starts as "TAX", or "NON" when the customer profile is tax exempt. The example after
-            // this method shows how the later steps change that value.
+            // Starts as "TAX", or "NON" when the customer profile is tax exempt. The example below
+            // shows how the later steps change that value.
             string taxCode = _order.CustomerProfile != null && _order.CustomerProfile.TaxExempt ? "NON" : "TAX";
             // The merchant can mark customers non-taxable only when the order maps to no tax code.
             // An order that carries a tax code keeps its TAX/NON result from the profile.

@@ -1183,8 +1183,7 @@ namespace DalbeVik.Services {
                             await callback.ExecuteAsync(response);
                             return;
                         }
-                        List<RestOrder> orders = AppData.GetOrdersNeedingExporting(activeMerchant);
-                        RestOrder order = orders.Find(ro => ro.OrderId == orderId);
+                        RestOrder order = AppData.GetOrdersNeedingExporting(activeMerchant).Find(ro => ro.OrderId == orderId);
                         if (order == null) {
                             string response = WebGuiResponse.Bad("Order " + orderId + " was not found in the system.");
                             await callback.ExecuteAsync(response);
@@ -1459,7 +1458,7 @@ namespace DalbeVik.Services {
                         // The vendor match is exact and case-sensitive. If no vendor matches,
                         // FirstOrDefault gives null and the tax is added with no vendor reference.
                         salesTax.TaxVendorRefListId =
-                            vendorList.Cast<QuickbooksVendor>().Where(vendor => vendor.Name.Equals(vendorName)).Select(
+                            vendorList.Where(vendor => vendor.Name.Equals(vendorName)).Select(
                                 vendor => vendor.ListId).FirstOrDefault();
 
                         Log.Debug(string.Format("[UI] AddSalesTax: Adding the following to QuickBooks: {0}", salesTax));

@@ -27,8 +27,8 @@ namespace DalbeVik.Services.QuickBooksAPI
 				// Each ListID becomes one member tax item of the group, in enumeration order.
 				foreach (var taxItemListID in taxItemListIDs)
 				{
-					var returnRef = itemSalesTaxGroupAdd.ItemSalesTaxRefList.Append();
-					returnRef.ListID.SetValue(taxItemListID);
+					var taxItemRef = itemSalesTaxGroupAdd.ItemSalesTaxRefList.Append();
+					taxItemRef.ListID.SetValue(taxItemListID);
 				}
 
 				//Send the request and get the response from QuickBooks

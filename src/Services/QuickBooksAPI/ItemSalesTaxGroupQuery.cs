@@ -45,8 +45,7 @@ namespace DalbeVik.Services.QuickBooksAPI
 						// Only the first group is used if more than one is returned.
 						if (itemSalesTaxGroupRetList != null && itemSalesTaxGroupRetList.Count > 0)
 						{
-							var itemSalesTaxGroupRet = itemSalesTaxGroupRetList.GetAt(0);
-							return new SalesTaxGroupVo(itemSalesTaxGroupRet);
+							return new SalesTaxGroupVo(itemSalesTaxGroupRetList.GetAt(0));
 						}
 					}
 				}
@@ -63,7 +62,7 @@ namespace DalbeVik.Services.QuickBooksAPI
 	public class ItemSalesTaxGroupQueryTest
 	{
 		[Test]
-		public void TestDoItemSalesTaxGroupAddDo()
+		public void TestDoItemSalesTaxGroupQueryByName()
 		{
 			// Opening a live session needs the desktop application installed and a company file it
 			// can open, so this test fails without them.
@@ -73,11 +72,10 @@ namespace DalbeVik.Services.QuickBooksAPI
 			sessionManager.BeginSession("", ENOpenMode.omDontCare);
 			try
 			{
-				// The query returns the group value object, not its ListID; the assertion only checks
-				// that some group was found.
-				var listID = ItemSalesTaxGroupQuery.DoItemSalesTaxGroupQueryByName(sessionManager, "Ca+Salinas");
-				Console.WriteLine($"ListID=[{listID}]");
-				Assert.NotNull(listID);
+				// The assertion only checks that some group was found.
+				var taxGroup = ItemSalesTaxGroupQuery.DoItemSalesTaxGroupQueryByName(sessionManager, "Ca+Salinas");
+				Console.WriteLine($"ListID=[{taxGroup}]");
+				Assert.NotNull(taxGroup);
 			}
 			finally
 			{

@@ -87,8 +87,8 @@ namespace DalbeVik.Services.QuickBooksAPI
 			{
 				// The item is queried first to get its current EditSequence, which the update
 				// requires.
-				var foo = ItemSalesTaxQuery.DoItemSalesTaxQuery(sessionManager, "8000074B-1498128744");
-				ItemSalesTaxMod.DoItemSalesTaxMod(sessionManager, "8000074B-1498128744", foo.EditSequence, 9.99);
+				var salesTaxItem = ItemSalesTaxQuery.DoItemSalesTaxQuery(sessionManager, "8000074B-1498128744");
+				ItemSalesTaxMod.DoItemSalesTaxMod(sessionManager, "8000074B-1498128744", salesTaxItem.EditSequence, 9.99);
 			}
 			finally
 			{

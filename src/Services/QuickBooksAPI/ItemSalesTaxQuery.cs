@@ -42,8 +42,7 @@ namespace DalbeVik.Services.QuickBooksAPI
 						var itemSalesTaxRetList = (IItemSalesTaxRetList)response.Detail;
 						if (itemSalesTaxRetList != null && itemSalesTaxRetList.Count > 0)
 						{
-							var itemSalesTaxret = itemSalesTaxRetList.GetAt(0);
-							return new SalesTaxItemVo(itemSalesTaxret);
+							return new SalesTaxItemVo(itemSalesTaxRetList.GetAt(0));
 						}
 					}
 				}
@@ -87,8 +86,7 @@ namespace DalbeVik.Services.QuickBooksAPI
 						var itemSalesTaxRetList = (IItemSalesTaxRetList)response.Detail;
 						if (itemSalesTaxRetList != null && itemSalesTaxRetList.Count > 0)
 						{
-							var itemSalesTaxret = itemSalesTaxRetList.GetAt(0);
-							return new SalesTaxItemVo(itemSalesTaxret);
+							return new SalesTaxItemVo(itemSalesTaxRetList.GetAt(0));
 						}
 					}
 				}

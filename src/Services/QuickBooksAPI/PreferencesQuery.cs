@@ -26,8 +26,7 @@ namespace DalbeVik.Services.QuickBooksAPI
 				//Send the request and get the response from QuickBooks
 				var responseMsgSet = sessionManager.DoRequests(requestMsgSet);
 
-				var quickBooksPreferencesVo = WalkPreferencesQueryRs(responseMsgSet);
-				return quickBooksPreferencesVo;
+				return WalkPreferencesQueryRs(responseMsgSet);
 			}
 			catch (Exception ex)
 			{
@@ -59,8 +58,8 @@ namespace DalbeVik.Services.QuickBooksAPI
 				if (responseType != ENResponseType.rtPreferencesQueryRs) continue;
 
 				// The first successful preferences response is used and the rest are ignored.
-				var preferencesRetList = (IPreferencesRet)response.Detail;
-				return QuickBooksPreferencesVo.from(preferencesRetList);
+				var preferencesRet = (IPreferencesRet)response.Detail;
+				return QuickBooksPreferencesVo.from(preferencesRet);
 			}
 			return null;
 		}

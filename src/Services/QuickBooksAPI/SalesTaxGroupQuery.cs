@@ -76,13 +76,12 @@ namespace DalbeVik.Services.QuickBooksAPI
 			return salesTaxGroups;
 		}
 
-		private static List<SalesTaxGroupVo> WalkItemSalesTaxGroupRet(IItemSalesTaxGroupRetList itemSalesTaxGroupRet)
+		private static List<SalesTaxGroupVo> WalkItemSalesTaxGroupRet(IItemSalesTaxGroupRetList itemSalesTaxGroupRetList)
 		{
 			var salesTaxGroups = new List<SalesTaxGroupVo>();
-			for (var i = 0; i < itemSalesTaxGroupRet.Count; i++)
+			for (var i = 0; i < itemSalesTaxGroupRetList.Count; i++)
 			{
-				var itemSalesTaxGroup = itemSalesTaxGroupRet.GetAt(i);
-				salesTaxGroups.Add(new SalesTaxGroupVo(itemSalesTaxGroup));
+				salesTaxGroups.Add(new SalesTaxGroupVo(itemSalesTaxGroupRetList.GetAt(i)));
 			}
 			return salesTaxGroups;
 		}
