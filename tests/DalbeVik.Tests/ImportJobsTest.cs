@@ -20,7 +20,7 @@ namespace DalbeVik
     [TestFixture]
     internal class ImportJobsTest
     {
-        private const string Demo1 = "['DEMO1-1001','DEMO1-1002','DEMO1-1003']";
+        private const string Demo1OrderIds = "['DEMO1-1001','DEMO1-1002','DEMO1-1003']";
         private readonly WebGuiService _service = new WebGuiService();
         private string _company;
 
@@ -86,14 +86,14 @@ namespace DalbeVik
         public void ImportOrders_SeveralImportedMarkedExportedAndGone_OneFailingItsRecheckStays()
         {
             Dictionary<string, decimal> totals = Start("DEMO1");
-            Run(cb => _service.ValidateOrdersAsync(Demo1, cb));
+            Run(cb => _service.ValidateOrdersAsync(Demo1OrderIds, cb));
             // QuickBooks loses the shipping item of DEMO1-1002 after the orders were validated.
             XDocument company = XDocument.Load(_company);
             company.Root.Elements().Single(record => (string)record.Element("Name") == "FedEx 2Day").Remove();
             company.Save(_company);
             Run(cb => _service.LoadLookupDataAsync(cb));
 
-            CollectionAssert.AreEqual(new[] { "REMOVE DEMO1-1001", "DONE" }, Run(cb => _service.ImportOrdersAsync(Demo1, cb)));
+            CollectionAssert.AreEqual(new[] { "REMOVE DEMO1-1001", "DONE" }, Run(cb => _service.ImportOrdersAsync(Demo1OrderIds, cb)));
 
             XElement receipt = Sale("DEMO1-1001");
             Assert.AreEqual("SalesReceiptRet", receipt.Name.LocalName);
@@ -149,8 +149,8 @@ namespace DalbeVik
 
             NewServerStoreAndCompany();
             totals = Start("DEMO1");
-            Run(cb => _service.ValidateOrdersAsync(Demo1, cb));
-            Run(cb => _service.ImportOrdersAsync(Demo1, cb));
+            Run(cb => _service.ValidateOrdersAsync(Demo1OrderIds, cb));
+            Run(cb => _service.ImportOrdersAsync(Demo1OrderIds, cb));
             XElement purchaseOrder = Sale("DEMO1-1002");
             Assert.AreEqual("InvoiceRet", purchaseOrder.Name.LocalName);
             // The group item GIFTSET is its members, sharing the order's 28.00 by their prices.
@@ -176,8 +176,8 @@ namespace DalbeVik
         public void Tax_GroupOfTheJurisdictionsOrLegacyCodeOrZeroTax()
         {
             Start("DEMO1");
-            Run(cb => _service.ValidateOrdersAsync(Demo1, cb));
-            Run(cb => _service.ImportOrdersAsync(Demo1, cb));
+            Run(cb => _service.ValidateOrdersAsync(Demo1OrderIds, cb));
+            Run(cb => _service.ImportOrdersAsync(Demo1OrderIds, cb));
             XElement grouped = Sale("DEMO1-1001");
             Assert.AreEqual(("Ca+Monterey+Salinas", 3.24m), (Ref(grouped, "ItemSalesTaxRef"), (decimal)grouped.Element("SalesTaxTotal")));
             Assert.AreEqual("Out of State", Ref(Sale("DEMO1-1002"), "ItemSalesTaxRef"));

@@ -19,7 +19,7 @@ namespace DalbeVik
     [TestFixture]
     public class QuickBooksJobsTest
     {
-        private const string M = "QB1";
+        private const string Merchant = "QB1";
         private const string Orders = @"[
 {order_id:'A1',payment_method:'Credit Card',card_type:'Visa',bill_to_first_name:'Jane',bill_to_last_name:'Smith',bill_to_zip:'93901',
  email:'jane@example.com',ship_to_city:'Salinas',ship_to_state:'CA',ship_to_zip:'93901',
@@ -43,20 +43,20 @@ namespace DalbeVik
         [SetUp]
         public void StoreMerchantAndCompany()
         {
-            MerchantDao.DatabaseName = "issue4.db";
-            MerchantDao.InsertUpdateMerchantAccount(new MerchantAccountVo { MerchantId = M, AccessToken = "T" });
-            MerchantDao.InsertUpdateActiveMerchant(M);
+            MerchantDao.DatabaseName = "quickbooks-jobs.db";
+            MerchantDao.InsertUpdateMerchantAccount(new MerchantAccountVo { MerchantId = Merchant, AccessToken = "T" });
+            MerchantDao.InsertUpdateActiveMerchant(Merchant);
             Settings(s => { });
             _company = Path.Combine(TestDataFolder.Root, "company-" + Guid.NewGuid().ToString("N") + ".xml");
             File.Copy(Path.Combine(TestContext.CurrentContext.TestDirectory, "SampleCompany.xml"), _company);
             Environment.SetEnvironmentVariable("DALBEVIK_QB_COMPANY", _company);
-            AppData.SetMappings(M, null);
-            AppData.SetOrdersNeedingExporting(M, JsonConvert.DeserializeObject<List<RestOrder>>(Orders));
+            AppData.SetMappings(Merchant, null);
+            AppData.SetOrdersNeedingExporting(Merchant, JsonConvert.DeserializeObject<List<RestOrder>>(Orders));
         }
 
         private static void Settings(Action<SettingsVo> change)
         {
-            var settings = new SettingsVo { MerchantId = M, ManualImport = true, ImportClass = true, FirstMLast = true, MatchOnNameAndEmail = true, DefaultCustomerType = "Web" };
+            var settings = new SettingsVo { MerchantId = Merchant, ManualImport = true, ImportClass = true, FirstMLast = true, MatchOnNameAndEmail = true, DefaultCustomerType = "Web" };
             change(settings);
             MerchantDao.InsertUpdateSettings(settings);
         }
@@ -75,7 +75,7 @@ namespace DalbeVik
 
         private static RestOrder Order(string id)
         {
-            return AppData.GetOrder(M, id);
+            return AppData.GetOrder(Merchant, id);
         }
 
         private static List<MappingIssue.Resolution> Issues(string id)
@@ -214,7 +214,7 @@ namespace DalbeVik
         {
             QuickbooksService quickbooks = QuickbooksService.GetActiveQuickbooksService();
             RestOrder order = Order("A1");
-            var cff = new CustomerFormattedFields(order, MerchantDao.GetSettings(M));
+            var cff = new CustomerFormattedFields(order, MerchantDao.GetSettings(Merchant));
             string jane = (string)Record("CustomerRet", "Jane Smith").Element("ListID");
             Func<bool, bool, bool, string> match = (byEmail, byZip, update) =>
                 quickbooks.AddCustomerIndividualNonInteractive(order, cff, null, "TAX", null, true, null, null, byEmail, byZip, update);

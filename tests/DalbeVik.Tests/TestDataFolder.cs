@@ -8,7 +8,7 @@ namespace DalbeVik
 {
     /// <summary>
     /// Points the program's data folder at a new temporary folder before any test runs, and
-    /// stores the active merchant DEMO that the first commit's MerchantDaoTest expects.
+    /// stores the active merchant DEMO that MerchantDaoTest expects.
     /// </summary>
     [SetUpFixture]
     public class TestDataFolder
